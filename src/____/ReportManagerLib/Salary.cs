@@ -50,7 +50,7 @@ namespace ReportManagerLib
             month = SqlEscape(month);
             
             #region 获取调离调出记录
-            DateTime dt = PublicFuction.CStrToDate( year + "-" + month + "-1");
+            DateTime dt = PublicFunction.CStrToDate( year + "-" + month + "-1");
             dt = dt.AddMonths(1);
             string destmonth = dt.Month.ToString();
             string destyear = dt.Year.ToString();

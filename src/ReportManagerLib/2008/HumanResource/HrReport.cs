@@ -10,7 +10,7 @@ using COSystemLib.BPMWorkFlow;
 
 namespace ReportManagerLib
 {
-    public class HrReport : BusinessBase
+    public partial class HrReport : BusinessBase
     {
         /// <summary>
         /// 调职人员统计
