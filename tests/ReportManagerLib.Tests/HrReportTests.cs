@@ -73,6 +73,21 @@ insert into BPMInstTasks(TaskID,State,OwnerAccount,CreateAt) values (200,'Approv
             Assert.Equal(new[] { "1", "0.5" }, Col(dt, "Days"));
             Assert.Equal(new[] { "迟到", "迟到" }, Col(dt, "UnusualType"));
             Assert.Equal(new[] { "忘记打卡", "个人原因" }, Col(dt, "ReasonKindName"));
+
+            DataTable page = report.getUnusualRecord(null, 1, 2);
+            Assert.Equal(new[] { "张三" }, Col(page, "UnusualUserName"));
+            Assert.Equal(new[] { "2" }, Col(page, "TotalCount"));
+        }
+
+        [Fact]
+        public void ChildDepartmentsDeepestLayerFirst()
+        {
+            DataTable dt = report.getChild("1");
+            Assert.Equal(new[] { "3", "2", "2", "1" }, Col(dt, "layer"));
+            Assert.Equal(new[] { "4", "2" }.OrderBy(x => x), Col(dt, "departmentid").Skip(1).Take(2).OrderBy(x => x));
+            Assert.Equal(new[] { "保安队", "3" }, new[] { Col(dt, "departmentName")[0], Col(dt, "fixedpersons")[0] });
+            Assert.Equal(new[] { "3", "2" }, Col(report.getChild("2"), "departmentid"));
+            Assert.Empty(Col(report.getChild("0"), "departmentid"));
         }
 
         [Fact]

@@ -1,3 +1,4 @@
+using System.Linq;
 using System.Data;
 using Xunit;
 
@@ -12,6 +13,24 @@ insert into HR_Salary(ID,UserID,DepartmentID,SYear,SMonth,SalaryID,PersonMoney) 
 insert into HR_SalaryPayRelation(SYear,SMonth,UserID,PayType,IsPay) values (2024,3,11,3,1)";
 
         private readonly Salary salary = new Salary();
+
+        [Fact]
+        public void ChildDepartmentIds()
+        {
+            Assert.Equal(new[] { "2", "3" }, Col(salary.getChild("2"), "departmentid"));
+        }
+
+        [Fact]
+        public void BatchListsTheMonthForTheUsersDepartments()
+        {
+            Run(Salaries);
+            DataTable dt = salary.batch("0", "", "0", "0", "", "0", "", "2024", "3", null);
+            Assert.Equal(new[] { "张三", "张三", "李四" }, Col(dt, "UserName"));
+            Assert.Equal(new[] { "3", "3", "2" }, Col(dt, "paytype"));
+            Assert.Equal(new[] { "保安员", "保安员", "保安员" }, Col(dt, "PostName"));
+            Assert.Equal(new[] { "总部", "总部", "物业部" }, Col(dt, "departmentName"));
+            Assert.Equal(new[] { "张三", "张三" }, Col(salary.batch("0", "", "0", "0", "", "3", "", "2024", "3", null), "UserName"));
+        }
 
         [Fact]
         public void FindSalaryOrdersTheItems()
