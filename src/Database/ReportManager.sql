@@ -149,6 +149,23 @@ CREATE TABLE BPMInstTasks (
     CreateAt datetime,
     FinishAt datetime
 )
+-- 周会福利、奖励记录
+CREATE TABLE HR_UserWelfareGoodIdea (
+    ID bigint NOT NULL PRIMARY KEY,
+    UserID bigint,
+    MeetingDate datetime,
+    ItemType nvarchar(20),      -- 福利 / 奖励
+    Content nvarchar(500),
+    Money decimal(18,2)
+)
+-- 个人减分记录
+CREATE TABLE HR_UserReduceAssess (
+    ID bigint NOT NULL PRIMARY KEY,
+    UserID bigint,
+    AssessDate datetime,
+    Score decimal(18,2),
+    Reason nvarchar(500)
+)
 CREATE TABLE BPMInstProcSteps (
     StepID bigint NOT NULL PRIMARY KEY,
     TaskID bigint,
@@ -162,4 +179,127 @@ SELECT d.DepartmentID, t.DepartmentID DDepartmentID
 FROM System_Department d
 INNER JOIN System_Department t ON t.Layer = 1
     AND d.AncestorID + CONVERT(varchar(20), d.DepartmentID) + '|' LIKE '%|' + CONVERT(varchar(20), t.DepartmentID) + '|%'
+GO
+-- 请假的人员数量统计：各部门各假别的请假人数、天数 (不含异常考勤)
+CREATE PROCEDURE HumanResource_Report_UserQingjiaSum
+    @BeginDate varchar(20) = NULL,
+    @EndDate varchar(20) = NULL
+AS
+SELECT d.AncestorName DepartmentName, a.请休假类别 QingjiaType, COUNT(DISTINCT a.[请假人UserID]) UserCount, SUM(CONVERT(FLOAT, a.请假天数)) Days
+FROM BPM_请假单 a
+INNER JOIN BPMInstTasks b ON a.TaskID = b.TaskID AND b.State IN ('Running', 'Approved')
+INNER JOIN System_Department d ON a.所在部门ID = d.DepartmentID
+WHERE ISNULL(a.异常考勤类型ID, '') = ''
+    AND (@BeginDate IS NULL OR a.开始日期 >= @BeginDate)
+    AND (@EndDate IS NULL OR a.开始日期 <= @EndDate)
+GROUP BY d.AncestorName, d.OrderStr, a.请休假类别
+ORDER BY d.OrderStr, a.请休假类别
+GO
+-- 周会福利，奖励记录
+CREATE PROCEDURE HumanResource_Report_UserWelfareGoodIdea
+    @BeginDate datetime = NULL,
+    @EndDate datetime = NULL
+AS
+SELECT u.UserName, d.AncestorName DepartmentName, CONVERT(varchar(10), w.MeetingDate, 120) MeetingDate, w.ItemType, w.Content, w.Money
+FROM HR_UserWelfareGoodIdea w
+INNER JOIN System_Users u ON w.UserID = u.UserID
+LEFT JOIN System_Department d ON u.DepartmentID = d.DepartmentID
+WHERE (@BeginDate IS NULL OR w.MeetingDate >= @BeginDate)
+    AND (@EndDate IS NULL OR w.MeetingDate <= @EndDate)
+ORDER BY w.MeetingDate, d.OrderStr, w.ID
+GO
+-- 个人减分记录 (@opUserID 有权限的部门)
+CREATE PROCEDURE HumanResource_Report_UserReduceAssess
+    @BeginDate datetime = NULL,
+    @EndDate datetime = NULL,
+    @opUserID bigint
+AS
+SELECT u.UserName, d.AncestorName DepartmentName, CONVERT(varchar(10), r.AssessDate, 120) AssessDate, r.Score, r.Reason
+FROM HR_UserReduceAssess r
+INNER JOIN System_Users u ON r.UserID = u.UserID
+LEFT JOIN System_Department d ON u.DepartmentID = d.DepartmentID
+WHERE EXISTS (SELECT 1 FROM System_UserDepartmentRight DR WHERE DR.UserID = @opUserID AND DR.DepartmentID = u.DepartmentID)
+    AND (@BeginDate IS NULL OR r.AssessDate >= @BeginDate)
+    AND (@EndDate IS NULL OR r.AssessDate <= @EndDate)
+ORDER BY r.AssessDate, r.ID
+GO
+-- 一年中每月的工资总额和人数 (@UserID 有权限的部门)
+CREATE PROCEDURE Salary_SalaryMonthCount
+    @Year int,
+    @UserID bigint
+AS
+SELECT A.SMonth, COUNT(DISTINCT A.UserID) UserCount, SUM(A.PersonMoney) TotalMoney
+FROM HR_Salary A
+WHERE A.SYear = @Year
+    AND EXISTS (SELECT 1 FROM System_UserDepartmentRight DR WHERE DR.UserID = @UserID AND DR.DepartmentID = A.DepartmentID)
+GROUP BY A.SMonth
+ORDER BY A.SMonth
+GO
+-- 一年中每月各用工类型的工资总额和人数
+CREATE PROCEDURE Salary_SalaryMonthCountByType
+    @Year int,
+    @UserID bigint
+AS
+SELECT A.SMonth, B.WorkType, E.ParamValueName TypeName, COUNT(DISTINCT A.UserID) UserCount, SUM(A.PersonMoney) TotalMoney
+FROM HR_Salary A
+LEFT JOIN System_Users B ON A.UserID = B.UserID
+LEFT JOIN System_ParamValue E ON B.WorkType = E.ParamValue AND E.ParamTypeID = 28
+WHERE A.SYear = @Year
+    AND EXISTS (SELECT 1 FROM System_UserDepartmentRight DR WHERE DR.UserID = @UserID AND DR.DepartmentID = A.DepartmentID)
+GROUP BY A.SMonth, B.WorkType, E.ParamValueName
+ORDER BY A.SMonth, B.WorkType
+GO
+-- 一年中每月各业态的工资总额和人数
+CREATE PROCEDURE HR_Salary_Report_MonthBusiness
+    @Year int,
+    @UserID bigint
+AS
+SELECT A.SMonth, B.Business, P.ParamValueName BusinessName, COUNT(DISTINCT A.UserID) UserCount, SUM(A.PersonMoney) TotalMoney
+FROM HR_Salary A
+LEFT JOIN System_Users B ON A.UserID = B.UserID
+LEFT JOIN System_ParamValue P ON B.Business = P.ParamValue AND P.ParamTypeID = 10400501
+WHERE A.SYear = @Year
+    AND EXISTS (SELECT 1 FROM System_UserDepartmentRight DR WHERE DR.UserID = @UserID AND DR.DepartmentID = A.DepartmentID)
+GROUP BY A.SMonth, B.Business, P.ParamValueName
+ORDER BY A.SMonth, B.Business
+GO
+-- 工资部门工资人数统计：某月各工资部门、各业态的人数和工资总额
+CREATE PROCEDURE HR_Salary_Report_DepartmentBusiness
+    @Year int,
+    @Month int,
+    @UserID bigint
+AS
+SELECT ISNULL(S.DepartmentName, '未设置') SalaryDepartmentName, P.ParamValueName BusinessName, COUNT(DISTINCT A.UserID) UserCount, SUM(A.PersonMoney) TotalMoney
+FROM HR_Salary A
+LEFT JOIN System_Users B ON A.UserID = B.UserID
+LEFT JOIN System_Department C ON A.DepartmentID = C.DepartmentID
+LEFT JOIN System_Department S ON C.SalaryDepartmentID = S.DepartmentID
+LEFT JOIN System_ParamValue P ON B.Business = P.ParamValue AND P.ParamTypeID = 10400501
+WHERE A.SYear = @Year AND A.SMonth = @Month
+    AND EXISTS (SELECT 1 FROM System_UserDepartmentRight DR WHERE DR.UserID = @UserID AND DR.DepartmentID = A.DepartmentID)
+GROUP BY S.DepartmentName, P.ParamValueName
+ORDER BY SalaryDepartmentName, BusinessName
+GO
+-- 工资统计表：某月各部门各工资项，及各工资项的合计
+CREATE PROCEDURE Salary_UserDeptSalarySum
+    @Year int,
+    @Month int,
+    @UserID bigint
+AS
+SELECT C.DepartmentID, C.DepartmentName, F.SalaryID, F.SalaryName, COUNT(DISTINCT A.UserID) UserCount, SUM(A.PersonMoney) TotalMoney
+FROM HR_Salary A
+LEFT JOIN System_Department C ON A.DepartmentID = C.DepartmentID
+LEFT JOIN HR_SalarySet F ON A.SalaryID = F.SalaryID
+WHERE A.SYear = @Year AND A.SMonth = @Month
+    AND EXISTS (SELECT 1 FROM System_UserDepartmentRight DR WHERE DR.UserID = @UserID AND DR.DepartmentID = A.DepartmentID)
+GROUP BY C.DepartmentID, C.DepartmentName, C.OrderStr, F.SalaryID, F.SalaryName, F.OrderID
+ORDER BY C.OrderStr, F.OrderID
+
+SELECT F.SalaryID, F.SalaryName, COUNT(DISTINCT A.UserID) UserCount, SUM(A.PersonMoney) TotalMoney
+FROM HR_Salary A
+LEFT JOIN HR_SalarySet F ON A.SalaryID = F.SalaryID
+WHERE A.SYear = @Year AND A.SMonth = @Month
+    AND EXISTS (SELECT 1 FROM System_UserDepartmentRight DR WHERE DR.UserID = @UserID AND DR.DepartmentID = A.DepartmentID)
+GROUP BY F.SalaryID, F.SalaryName, F.OrderID
+ORDER BY F.OrderID
 GO

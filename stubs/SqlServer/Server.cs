@@ -43,10 +43,10 @@ namespace SqlServer
             string script = File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "ReportManager.sql"));
             foreach (string batch in Regex.Split(script, @"^\s*GO\s*$", RegexOptions.Multiline | RegexOptions.IgnoreCase))
             {
-                Match proc = Regex.Match(batch, @"^\s*CREATE\s+PROC(EDURE)?\s+(dbo\.)?\[?(\w+)\]?", RegexOptions.IgnoreCase);
+                Match proc = Regex.Match(batch, @"^\s*(--.*\s*)*CREATE\s+PROC(EDURE)?\s+(dbo\.)?\[?(\w+)\]?", RegexOptions.IgnoreCase);
                 if (proc.Success)
                 {
-                    procedures[proc.Groups[3].Value] = batch.Substring(proc.Length);
+                    procedures[proc.Groups[4].Value] = batch.Substring(proc.Length);
                 }
                 else
                 {
