@@ -1,4 +1,5 @@
 using System.Linq;
+using System.Collections;
 using System.Data;
 using Xunit;
 
@@ -88,6 +89,43 @@ insert into BPMInstTasks(TaskID,State,OwnerAccount,CreateAt) values (200,'Approv
             Assert.Equal(new[] { "保安队", "3" }, new[] { Col(dt, "departmentName")[0], Col(dt, "fixedpersons")[0] });
             Assert.Equal(new[] { "3", "2" }, Col(report.getChild("2"), "departmentid"));
             Assert.Empty(Col(report.getChild("0"), "departmentid"));
+        }
+
+        [Fact]
+        public void QingjiaSumCountsPeopleOnLeavePerDepartment()
+        {
+            Run(@"insert into BPM_请假单(TaskID,[请假人UserID],所在部门ID,请休假类别ID,请休假类别,异常考勤类型ID,开始日期,请假天数) values
+(300,'11','2',2,'病假',NULL,'2024-03-04','1'),(301,'12','3',2,'病假',NULL,'2024-03-05','2'),(302,'11','2',2,'病假','','2024-03-10','0.5'),
+(303,'11','2',2,'病假',NULL,'2024-04-01','1'),(304,'12','3',3,'出勤','4','2024-03-06','1')
+insert into BPMInstTasks(TaskID,State) values (300,'Approved'),(301,'Running'),(302,'Approved'),(303,'Approved'),(304,'Approved')");
+            DataTable dt = report.UserQingjiaSum(new Hashtable { { "BeginDate", "2024-3-1" }, { "EndDate", "2024-3-31" } });
+            Assert.Equal(new[] { "总部-物业部", "总部-物业部-保安队" }, Col(dt, "DepartmentName"));
+            Assert.Equal(new[] { "1", "1" }, Col(dt, "UserCount"));
+            Assert.Equal(new[] { "1.5", "2" }, Col(dt, "Days"));
+        }
+
+        [Fact]
+        public void WelfareAndRewardRecordsOfTheMonth()
+        {
+            Run(@"insert into HR_UserWelfareGoodIdea(ID,UserID,MeetingDate,ItemType,Content,Money) values
+(1,11,'2024-3-4','福利','生日蛋糕',100),(2,13,'2024-3-11','奖励','合理化建议',500),(3,12,'2024-4-1','福利','月饼',50)");
+            DataTable dt = report.UserWelfareGoodIdea(new Hashtable { { "BeginDate", "2024-3-1" }, { "EndDate", "2024-3-31" } });
+            Assert.Equal(new[] { "张三", "王五" }, Col(dt, "UserName"));
+            Assert.Equal(new[] { "2024-03-04", "2024-03-11" }, Col(dt, "MeetingDate"));
+            Assert.Equal(new[] { "福利", "奖励" }, Col(dt, "ItemType"));
+        }
+
+        [Fact]
+        public void ReduceAssessKeepsToTheOperatorsDepartments()
+        {
+            Run(@"insert into HR_UserReduceAssess(ID,UserID,AssessDate,Score,Reason) values
+(1,11,'2024-3-4',2,'迟到'),(2,13,'2024-3-5',1,'早退'),(3,12,'2024-3-6',3,'旷工')");
+            DataTable dt = report.UserReduceAssess(new Hashtable());
+            Assert.Equal(new[] { "张三", "李四" }, Col(dt, "UserName"));
+            Assert.Equal(new[] { "迟到", "旷工" }, Col(dt, "Reason"));
+            Assert.Equal(new[] { "2024-03-06" }, Col(report.UserReduceAssess(new Hashtable { { "BeginDate", "2024-3-5" } }), "AssessDate"));
+            Session["UserID"] = 2;
+            Assert.Empty(Col(report.UserReduceAssess(new Hashtable()), "UserName"));
         }
 
         [Fact]

@@ -1,3 +1,4 @@
+using System.Collections;
 using System.Linq;
 using System.Data;
 using Xunit;
@@ -30,6 +31,40 @@ insert into HR_SalaryPayRelation(SYear,SMonth,UserID,PayType,IsPay) values (2024
             Assert.Equal(new[] { "保安员", "保安员", "保安员" }, Col(dt, "PostName"));
             Assert.Equal(new[] { "总部", "总部", "物业部" }, Col(dt, "departmentName"));
             Assert.Equal(new[] { "张三", "张三" }, Col(salary.batch("0", "", "0", "0", "", "3", "", "2024", "3", null), "UserName"));
+        }
+
+        [Fact]
+        public void MonthProceduresKeepToTheUsersDepartments()
+        {
+            Run(Salaries + "\ninsert into HR_Salary(ID,UserID,DepartmentID,SYear,SMonth,SalaryID,PersonMoney) values (6,11,2,2024,4,1,5100)");
+            Hashtable ht = new Hashtable { { "Year", "2024" } };
+            DataTable dt = salary.SalaryMonthCount(ht);
+            Assert.Equal(new[] { "3", "4" }, Col(dt, "SMonth"));
+            Assert.Equal(new[] { "2", "1" }, Col(dt, "UserCount"));
+            Assert.Equal(new[] { "9300", "5100" }, Col(dt, "TotalMoney"));
+            dt = salary.SalaryMonthCountByType(ht);
+            Assert.Equal(new[] { "正式工", "正式工" }, Col(dt, "TypeName"));
+            Assert.Equal(new[] { "9300", "5100" }, Col(dt, "TotalMoney"));
+            dt = salary.YearBusiness(ht);
+            Assert.Equal(new[] { "住宅", "住宅" }, Col(dt, "BusinessName"));
+            Assert.Equal(new[] { "2", "1" }, Col(dt, "UserCount"));
+        }
+
+        [Fact]
+        public void DepartmentProceduresForOneMonth()
+        {
+            Run(Salaries);
+            Hashtable ht = new Hashtable { { "Year", "2024" }, { "Month", "3" } };
+            DataTable dt = salary.DepartmentBusinessCount(ht);
+            Assert.Equal(new[] { "物业部" }, Col(dt, "SalaryDepartmentName"));
+            Assert.Equal(new[] { "2" }, Col(dt, "UserCount"));
+            Assert.Equal(new[] { "9300" }, Col(dt, "TotalMoney"));
+            DataSet ds = salary.UserSalaryDeptSum(ht);
+            Assert.Equal(new[] { "物业部", "物业部", "保安队" }, Col(ds.Tables[0], "DepartmentName"));
+            Assert.Equal(new[] { "300", "5000", "4000" }, Col(ds.Tables[0], "TotalMoney"));
+            Assert.Equal(new[] { "加班费", "基本工资" }, Col(ds.Tables[1], "SalaryName"));
+            Assert.Equal(new[] { "300", "9000" }, Col(ds.Tables[1], "TotalMoney"));
+            Assert.Equal(new[] { "1", "2" }, Col(ds.Tables[1], "UserCount"));
         }
 
         [Fact]
