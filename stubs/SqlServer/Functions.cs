@@ -99,9 +99,8 @@ namespace SqlServer
                 if (!ToDate(Str(args[1]), out d)) return null;
                 switch (Str(args[0]).ToLowerInvariant())
                 {
-                    case "yy": case "yyyy": case "year": return d.Year;
-                    case "mm": case "m": case "month": return d.Month;
-                    case "dd": case "d": case "day": return d.Day;
+                    case "yy": return d.Year;
+                    case "mm": return d.Month;
                 }
                 throw new NotSupportedException("datepart " + Str(args[0]));
             }
@@ -115,12 +114,12 @@ namespace SqlServer
             {
                 DateTime a, b;
                 if (!ToDate(Str(args[1]), out a) || !ToDate(Str(args[2]), out b)) return null;
-                if (!Regex.IsMatch(Str(args[0]), "^(day|dd|d)$", RegexOptions.IgnoreCase)) throw new NotSupportedException("datediff " + Str(args[0]));
+                if (!Regex.IsMatch(Str(args[0]), "^day$", RegexOptions.IgnoreCase)) throw new NotSupportedException("datediff " + Str(args[0]));
                 return (b.Date - a.Date).Days;
             }
         }
 
-        // convert(类型, 值[, 样式])：样式 20/120 为 yyyy-mm-dd hh:mi:ss，102 为 yyyy.mm.dd
+        // convert(varchar(n) 或 float, 值[, 样式])：样式 20/120 为 yyyy-mm-dd hh:mi:ss，102 为 yyyy.mm.dd
         [SqliteFunction(Name = "convert", Arguments = -1, FuncType = FunctionType.Scalar)]
         private class ConvertTo : SqliteFunction
         {
@@ -128,7 +127,7 @@ namespace SqlServer
             {
                 string type = Str(args[0]).ToLowerInvariant(), s = Str(args[1]);
                 if (s == null) return null;
-                if (!type.Contains("char")) return type.Contains("int") ? (object)Convert.ToInt64(args[1], CultureInfo.InvariantCulture) : Convert.ToDouble(args[1], CultureInfo.InvariantCulture);
+                if (!type.Contains("char")) return Convert.ToDouble(args[1], CultureInfo.InvariantCulture);
                 DateTime d;
                 if (args.Length > 2 && ToDate(s, out d))
                 {

@@ -32,7 +32,7 @@ namespace SqlServer
         private static SqliteConnection connection;
         private static readonly Dictionary<string, string> procedures = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
 
-        private static readonly string[] StatementStarts = { "select", "insert", "update", "delete", "declare", "set", "while", "begin", "drop", "create", "with", "exec", "execute", "return" };
+        private static readonly string[] StatementStarts = { "select", "insert", "update", "delete", "declare", "set", "while", "begin", "drop", "create", "with" };
 
         private static void Open()
         {
@@ -97,8 +97,10 @@ namespace SqlServer
             string declare = "";
             foreach (Match p in Regex.Matches(header.Groups[1].Value, @"(@\w+)\s+[\w]+(\([\d,\s]+\))?(\s*=\s*([^,]+))?"))
             {
-                string value = parameters.Keys.Any(k => k.Equals(p.Groups[1].Value, StringComparison.OrdinalIgnoreCase)) ? "" : p.Groups[4].Success ? p.Groups[4].Value.Trim() : "NULL";
-                declare += value == "" ? "" : "set " + p.Groups[1].Value + " = " + value + "\n";
+                if (!parameters.Keys.Any(k => k.Equals(p.Groups[1].Value, StringComparison.OrdinalIgnoreCase)))
+                {
+                    declare += "set " + p.Groups[1].Value + " = " + (p.Groups[4].Success ? p.Groups[4].Value.Trim() : "NULL") + "\n";
+                }
             }
             return Execute(declare + body.Substring(header.Length), parameters);
         }
@@ -150,7 +152,7 @@ namespace SqlServer
             int start = i, depth = 0, cases = 0;
             string first = condition ? "" : t[i].Text.ToLowerInvariant();
             bool select = false, set = false;
-            bool whole = first == "create" && Regex.IsMatch(t[TSql.Next(t, i)].Text, "^(view|proc|procedure)$", RegexOptions.IgnoreCase);
+            bool whole = first == "create" && Regex.IsMatch(t[TSql.Next(t, i)].Text, "^view$", RegexOptions.IgnoreCase);
             for (i = condition ? i : i + 1; i < t.Count && !whole; i++)
             {
                 Token x = t[i];
@@ -215,7 +217,7 @@ namespace SqlServer
                     if (n < t.Count && t[n].Kind == Kind.Var)
                     {
                         List<Token> value = TSql.Tokenize("select ");
-                        value.AddRange(t.Skip(TSql.Next(t, TSql.Next(t, n)) ));
+                        value.AddRange(t.Skip(TSql.Next(t, TSql.Next(t, n))));
                         DataTable dt = Exec(value, b, null);
                         b.Vars[t[n].Text] = dt.Rows.Count > 0 ? dt.Rows[0][0] : null;
                     }

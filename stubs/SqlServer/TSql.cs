@@ -217,10 +217,8 @@ namespace SqlServer
             for (int i = from; i <= to; i++) t[i] = new Token(Kind.Space, " ");
         }
 
-        private static readonly string[] TextFunctions = { "left", "stuff", "substring", "ltrim", "rtrim", "replace", "upper", "lower" };
-
         /// <summary>
-        /// + 一侧的操作数是否为字符串：字符串常量、字符类型的列、转成字符的 convert/cast、返回字符串的函数
+        /// + 一侧的操作数是否为字符串：字符串常量、字符类型的列、convert(varchar(n), ...)
         /// </summary>
         private static bool IsText(List<Token> t, int i, bool right, Func<string, bool> isTextColumn)
         {
@@ -242,18 +240,7 @@ namespace SqlServer
             }
             if (i < 0 || t[i].Kind != Kind.Word) return false;
             if (open < 0) return isTextColumn(t[i].Text.Trim('[', ']'));
-            string name = t[i].Text.ToLowerInvariant();
-            if (name == "convert") return t[Next(t, open)].Text.ToLowerInvariant().Contains("char");
-            if (name == "cast")
-            {
-                int depth = 0;
-                for (int j = open; j < t.Count; j++)
-                {
-                    depth += t[j].IsPunct("(") ? 1 : t[j].IsPunct(")") ? -1 : 0;
-                    if (depth == 1 && t[j].Is("as")) return t[Next(t, j)].Text.ToLowerInvariant().Contains("char");
-                }
-            }
-            return TextFunctions.Contains(name);
+            return t[i].Is("convert") && t[Next(t, open)].Text.ToLowerInvariant().Contains("char");
         }
 
         private static readonly string[] ListEnds = { "from", "into", "where", "group", "order", "having", "union", "except", "intersect" };
