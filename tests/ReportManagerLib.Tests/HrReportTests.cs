@@ -150,6 +150,8 @@ insert into System_Users(UserID,UserName,DepartmentID,IsDifficulty,WorkDate,Chil
             Assert.Equal(new[] { "张三", "赵六", "张三", "李四" }, Col(dt, "userName"));
             Assert.Equal(new[] { "2", "2", "3", "3" }, Col(dt, "departmentId"));
             Assert.Equal(new[] { "总部", "总部", "总部", "总部" }, Col(dt, "dAncestorName"));
+            // 只给调出的条件
+            Assert.Equal(new[] { "张三", "王五", "张三", "李四" }, Col(report.getUserInOut(null, " and a.ForceDate<'2024-3-10'"), "userName"));
         }
 
         [Fact]

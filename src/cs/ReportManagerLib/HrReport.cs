@@ -109,7 +109,7 @@ namespace ReportManagerLib
                 + " left join HR_Department_View dv on a.nowDep = dv.DepartmentID \n"
                 + " left join system_department dvE on dv.DDepartmentID = dvE.DepartmentID \n"
                 + " where 1=1  and dvE.Status=1 \n";
-            if (Condition != null)
+            if (OutContion != null)
             {
                 sql += OutContion;
             }
