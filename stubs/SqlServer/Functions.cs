@@ -25,9 +25,8 @@ namespace SqlServer
         public static object Canon(object value)
         {
             DateTime d;
-            if (value is DateTime || (value is string && DateText.IsMatch((string)value) && ToDate(value, out d)))
+            if ((value is DateTime || (value is string && DateText.IsMatch((string)value))) && ToDate(value, out d))
             {
-                ToDate(value, out d);
                 return d.ToString(d.TimeOfDay == TimeSpan.Zero ? "yyyy-MM-dd" : "yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture);
             }
             return value;

@@ -33,33 +33,52 @@ insert into HR_SalaryPayRelation(SYear,SMonth,UserID,PayType,IsPay) values (2024
             Assert.Equal(new[] { "张三", "张三" }, Col(salary.batch("0", "", "0", "0", "", "3", "", "2024", "3", null), "UserName"));
         }
 
+        // 张三 4 月另有 5100；王五的财务部不归用户 1 管
+        private const string April = "\ninsert into HR_Salary(ID,UserID,DepartmentID,SYear,SMonth,SalaryID,PersonMoney) values (6,11,2,2024,4,1,5100)";
+
         [Fact]
-        public void MonthProceduresKeepToTheUsersDepartments()
+        public void SalaryMonthCountKeepsToTheUsersDepartments()
         {
-            Run(Salaries + "\ninsert into HR_Salary(ID,UserID,DepartmentID,SYear,SMonth,SalaryID,PersonMoney) values (6,11,2,2024,4,1,5100)");
-            Hashtable ht = new Hashtable { { "Year", "2024" } };
-            DataTable dt = salary.SalaryMonthCount(ht);
+            Run(Salaries + April);
+            DataTable dt = salary.SalaryMonthCount(new Hashtable { { "Year", "2024" } });
             Assert.Equal(new[] { "3", "4" }, Col(dt, "SMonth"));
             Assert.Equal(new[] { "2", "1" }, Col(dt, "UserCount"));
             Assert.Equal(new[] { "9300", "5100" }, Col(dt, "TotalMoney"));
-            dt = salary.SalaryMonthCountByType(ht);
+        }
+
+        [Fact]
+        public void SalaryMonthCountByWorkType()
+        {
+            Run(Salaries + April);
+            DataTable dt = salary.SalaryMonthCountByType(new Hashtable { { "Year", "2024" } });
             Assert.Equal(new[] { "正式工", "正式工" }, Col(dt, "TypeName"));
             Assert.Equal(new[] { "9300", "5100" }, Col(dt, "TotalMoney"));
-            dt = salary.YearBusiness(ht);
+        }
+
+        [Fact]
+        public void YearBusinessByMonth()
+        {
+            Run(Salaries + April);
+            DataTable dt = salary.YearBusiness(new Hashtable { { "Year", "2024" } });
             Assert.Equal(new[] { "住宅", "住宅" }, Col(dt, "BusinessName"));
             Assert.Equal(new[] { "2", "1" }, Col(dt, "UserCount"));
         }
 
         [Fact]
-        public void DepartmentProceduresForOneMonth()
+        public void DepartmentBusinessCountPerSalaryDepartment()
         {
             Run(Salaries);
-            Hashtable ht = new Hashtable { { "Year", "2024" }, { "Month", "3" } };
-            DataTable dt = salary.DepartmentBusinessCount(ht);
+            DataTable dt = salary.DepartmentBusinessCount(new Hashtable { { "Year", "2024" }, { "Month", "3" } });
             Assert.Equal(new[] { "物业部" }, Col(dt, "SalaryDepartmentName"));
             Assert.Equal(new[] { "2" }, Col(dt, "UserCount"));
             Assert.Equal(new[] { "9300" }, Col(dt, "TotalMoney"));
-            DataSet ds = salary.UserSalaryDeptSum(ht);
+        }
+
+        [Fact]
+        public void UserSalaryDeptSumGivesDepartmentsThenTotals()
+        {
+            Run(Salaries);
+            DataSet ds = salary.UserSalaryDeptSum(new Hashtable { { "Year", "2024" }, { "Month", "3" } });
             Assert.Equal(new[] { "物业部", "物业部", "保安队" }, Col(ds.Tables[0], "DepartmentName"));
             Assert.Equal(new[] { "300", "5000", "4000" }, Col(ds.Tables[0], "TotalMoney"));
             Assert.Equal(new[] { "加班费", "基本工资" }, Col(ds.Tables[1], "SalaryName"));
