@@ -55,15 +55,9 @@ namespace SqlServer
                     while (i < sql.Length && sql[i] != '\n') i++;
                     tokens.Add(new Token(Kind.Space, " "));
                 }
-                else if (c == '/' && i + 1 < sql.Length && sql[i + 1] == '*')
+                else if (c == '\'')
                 {
-                    i = sql.IndexOf("*/", i + 2, StringComparison.Ordinal);
-                    i = i < 0 ? sql.Length : i + 2;
-                    tokens.Add(new Token(Kind.Space, " "));
-                }
-                else if (c == '\'' || ((c == 'N' || c == 'n') && i + 1 < sql.Length && sql[i + 1] == '\''))
-                {
-                    i = sql.IndexOf('\'', start) + 1;
+                    i++;
                     StringBuilder sb = new StringBuilder();
                     while (i < sql.Length && !(sql[i] == '\'' && (i + 1 >= sql.Length || sql[i + 1] != '\'')))
                     {
