@@ -196,6 +196,8 @@ insert into System_ParamValue(ParamValueID,ParamTypeID,ParamValue,ParamValueName
             Assert.Equal(new[] { "2024-06-30", "" }, Col(dt, "EndDate"));
             Assert.Equal(new[] { "已停", "已停" }, Col(dt, "Remark"));
             Assert.Equal(new[] { "2024-06-30" }, Col(report.getPrivadeCash("0", "0", "2024-3-1", "", "", "", ""), "BeginDate"));
+            Run("update System_Users set UserName='O''Neil' where UserID=11");
+            Assert.Equal(new[] { "O'Neil", "O'Neil" }, Col(report.getPrivadeCash("0", "0", "", "", "", "O'Neil", ""), "UserName"));
         }
 
         [Fact]
@@ -226,6 +228,8 @@ insert into System_ParamValue(ParamValueID,ParamTypeID,ParamValue,ParamValueName
             DataTable page = report.Query(" and A.insuranceType=2 and A.InsuranceInfo=1", 1, 2);
             Assert.Equal(new[] { "李四" }, Col(page, "UserName"));
             Assert.Equal(new[] { "2" }, Col(page, "TotalCount"));
+            Run("update System_Users set UserName='O''Neil' where UserID=12");
+            Assert.Equal(new[] { "O'Neil" }, Col(report.getPublicCash("0", "0", "", "", "", "O'Neil", null, "", ""), "UserName"));
         }
 
         [Fact]
@@ -239,6 +243,8 @@ insert into System_ParamValue(ParamValueID,ParamTypeID,FatherParamTypeID,ParamVa
             DataTable dt = report.getCertificate("0", "0", null, "2024-1-1", "2024-12-31", "");
             Assert.Equal(new[] { "C1" }, Col(dt, "CertificateNo"));
             Assert.Equal(new[] { "2024-06-30" }, Col(dt, "ValidDate"));
+            Run("update hr_certificate set CertificateName='St John''s' where ID=2");
+            Assert.Equal(new[] { "C2" }, Col(report.getCertificate("0", "0", null, "", "", "John's"), "CertificateNo"));
 
             dt = report.getCertificate(" and a.UserID=11");
             Assert.Equal(new[] { "保安员证" }, Col(dt, "CertificateName"));

@@ -31,6 +31,8 @@ insert into HR_SalaryPayRelation(SYear,SMonth,UserID,PayType,IsPay) values (2024
             Assert.Equal(new[] { "保安员", "保安员", "保安员" }, Col(dt, "PostName"));
             Assert.Equal(new[] { "总部", "总部", "物业部" }, Col(dt, "departmentName"));
             Assert.Equal(new[] { "张三", "张三" }, Col(salary.batch("0", "", "0", "0", "", "3", "", "2024", "3", null), "UserName"));
+            // 部门、人员的列表
+            Assert.Equal(new[] { "张三", "张三", "李四" }, Col(salary.batch("2,3", "11,12", "0", "0", "1", "0", "1", "2024", "3", null), "UserName"));
         }
 
         // 张三 4 月另有 5100；王五的财务部不归用户 1 管
@@ -111,11 +113,12 @@ insert into HR_SalaryPayRelation(SYear,SMonth,UserID,PayType,IsPay) values (2024
             dt = salary.calTempToal("2,3", "2024", "1", "2024", "12", "");
             Assert.Equal(new[] { "300", "9000" }, Col(dt, "totalMoney"));
             Assert.Equal(new[] { "2", "2" }, Col(dt, "userCount"));
-            Assert.Equal(new[] { "4800" }, Col(salary.calTotal("2023", "1", "2023", "12", ""), "totalMoney"));
+            // 跨年的期间
+            Assert.Equal(new[] { "4800" }, Col(salary.calTotal("2023", "11", "2024", "2", ""), "totalMoney"));
         }
 
         [Fact]
-        public void SalaryByPayTypeTakesPayType2ForAnEmptyBankCode()
+        public void SalaryByPayTypeTakesPayType2ForAnEmptyOrNullBankCode()
         {
             Run(Salaries);
             DataTable dt = salary.getByPayType("2", "2024", "1", "2024", "12", "");
@@ -130,6 +133,9 @@ insert into HR_SalaryPayRelation(SYear,SMonth,UserID,PayType,IsPay) values (2024
             Assert.Equal(new[] { "1", "2", "3" }, Col(dt, "paytype"));
             Assert.Equal(new[] { "3000", "4000", "5000" }, Col(dt, "ToTalMoney"));
             Assert.Equal(new[] { "1", "1", "1" }, Col(dt, "userCount"));
+            // 没有银行卡号 (NULL) 的王五
+            Run("update System_Users set BankCode=NULL where UserID=13");
+            Assert.Equal(new[] { "2", "3" }, Col(salary.getByPayTypeToal("2024", "1", "2024", "12", "1"), "paytype"));
         }
     }
 }

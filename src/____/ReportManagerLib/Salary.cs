@@ -18,6 +18,30 @@ namespace ReportManagerLib
             return value == null ? null : value.Replace("'", "''");
         }
 
+        // 逗号分隔的列表，每项一个参数，返回 "@name0,@name1,..."
+        internal static string InList(ParameterList pl, string name, string list)
+        {
+            string[] items = list.Split(',');
+            string names = "";
+            for (int i = 0; i < items.Length; i++)
+            {
+                pl.addParameter(name + i, SqlDbType.BigInt, 0, items[i].Trim(' ', '\''));
+                names += (i == 0 ? "" : ",") + name + i;
+            }
+            return names;
+        }
+
+        // 起止年月的参数
+        private static ParameterList PeriodParameters(string beginYear, string beginMonth, string endYear, string endMonth)
+        {
+            ParameterList pl = new ParameterList();
+            pl.addParameter("@beginYear", SqlDbType.BigInt, 0, beginYear);
+            pl.addParameter("@beginMonth", SqlDbType.BigInt, 0, beginMonth);
+            pl.addParameter("@endYear", SqlDbType.BigInt, 0, endYear);
+            pl.addParameter("@endMonth", SqlDbType.BigInt, 0, endMonth);
+            return pl;
+        }
+
         //根据父部门获取所有子部分
         public DataTable getChild(string departmentId)
         {
@@ -48,6 +72,7 @@ namespace ReportManagerLib
             postType = SqlEscape(postType);
             year = SqlEscape(year);
             month = SqlEscape(month);
+            ParameterList pl = new ParameterList();
             
             #region 获取调离调出记录
             DateTime dt = PublicFunction.CStrToDate( year + "-" + month + "-1");
@@ -61,7 +86,7 @@ namespace ReportManagerLib
                 " select userid,nowdepdate as dealdate,4 as type,3 as status from hr_changedetail where typeid=4 and nowdepdate<'" + destyear + "-" + destmonth + "-1' union \n" +
                 " select userid,newdepdate as dealdate,5 as type,userstatus as status from hr_changedetail where typeid=5 and newdepdate<'" + destyear + "-" + destmonth + "-1' ) z \n" +
                 " SELECT A.*,B.UserName,b.bankcode,case when c.layer=1 then C.DepartmentName else t.departmentName end as departmentName, \n" +
-                " D.paramValueName as PostName,d.orderId, case when (b.bankcode=null or b.bankcode='') then 2 else isNull(f.paytype,1) end as paytype,isNull(f.IsPay,1) as isPay,B.salaryaccountset FROM  HR_Salary A \n" +
+                " D.paramValueName as PostName,d.orderId, case when (b.bankcode is null or b.bankcode='') then 2 else isNull(f.paytype,1) end as paytype,isNull(f.IsPay,1) as isPay,B.salaryaccountset FROM  HR_Salary A \n" +
                 " Left Join System_Users B on A.UserId = B.UserId \n" +
                 " Left Join System_department C on B.departmentId =C.departmentId \n" +
                 " left join system_department t on c.fatherdepartmentid=t.departmentId \n" +
@@ -85,9 +110,10 @@ namespace ReportManagerLib
 
 			if (departmentId!=null&&!departmentId.Equals("0")&&!departmentId.Equals(""))
             {
+                string departmentIds = InList(pl, "@departmentId", departmentId);
                 if (departmentId.IndexOf(",") > 0)
                 {
-                    sql += " And A.departmentId IN(" + departmentId + ") \n";
+                    sql += " And A.departmentId IN(" + departmentIds + ") \n";
                 }
                 else
                 {
@@ -95,19 +121,20 @@ namespace ReportManagerLib
                             "  And D1.DepartmentID=A.DepartmentID\t) \n";
                 }
 
-                sql += " And (C.departmentId = '" + departmentId + "'";
-                sql += " Or C.fatherDepartmentId = '" + departmentId + "') ";
+                sql += " And (C.departmentId IN(" + departmentIds + ")";
+                sql += " Or C.fatherDepartmentId IN(" + departmentIds + ")) ";
                
 		}
             if (UserID != null && !UserID.Equals("0")&&!UserID.Equals(""))
             {
                 if (UserID.IndexOf(",") > 0)
                 {
-                    sql += " And A.UserID IN(" + UserID + ") \n";
+                    sql += " And A.UserID IN(" + InList(pl, "@UserID", UserID) + ") \n";
                 }
                 else
                 {
-                    sql += " And A.UserID =" + UserID + " \n";
+                    pl.addParameter("@UserID", SqlDbType.BigInt, 0, UserID);
+                    sql += " And A.UserID =@UserID \n";
                 }
             }
 			if(worktype!=null&&!worktype.Equals("0")&&!worktype.Equals(""))
@@ -120,15 +147,16 @@ namespace ReportManagerLib
 			}
 			if(isDifficulty != null && !isDifficulty.Equals(""))
 			{
-                sql += " And g.isDifficulty in ( " + isDifficulty+" )";
+                sql += " And g.isDifficulty in ( " + InList(pl, "@isDifficulty", isDifficulty) + " )";
 			}
             if (payType != null && !payType.Equals("0") && !payType.Equals(""))
             {
-                sql += " AND isNull(f.payType,1) = " + payType + "\n";
+                pl.addParameter("@payType", SqlDbType.BigInt, 0, payType);
+                sql += " AND isNull(f.payType,1) = @payType\n";
             }
             if (isPay != null && !isPay.Equals(""))
             {
-                sql += " AND isNull(f.isPay,1) in(  " + isPay + " ) \n";
+                sql += " AND isNull(f.isPay,1) in(  " + InList(pl, "@isPay", isPay) + " ) \n";
             }
 			if(year!=null&&!year.Equals("0")&&!year.Equals(""))
 			{
@@ -147,7 +175,7 @@ namespace ReportManagerLib
                 "\t ORDER BY A.SYear,A.SMonth,C.OrderStr,d.orderId,spv1.orderid,spv2.orderid,B.OrderID,B.workDate, A.UserID ";
             sql +=	" drop table #temp \n";
 			DataTable dts = new DataTable();
-			DataSource.Query(sql,null,dts);
+			DataSource.Query(sql,pl,dts);
 			return dts;
 		}
 
@@ -218,10 +246,7 @@ namespace ReportManagerLib
 
 		public DataTable calDetail(string beginYear,string beginMonth,string endYear,string endMonth,string condition)
 		{
-			beginYear = SqlEscape(beginYear);
-			beginMonth = SqlEscape(beginMonth);
-			endYear = SqlEscape(endYear);
-			endMonth = SqlEscape(endMonth);
+			ParameterList pl = PeriodParameters(beginYear, beginMonth, endYear, endMonth);
 			string sql = " select sum(A.PersonMoney) as totalMoney,D.userCount, \n" +
 				" C.departmentId,C.departmentName,C.OrderStr,C.layer,B.WorkType,E.ParamValueName as TypeName,A.SalaryId,F.OrderId from HR_Salary A WITH(NOLOCK)  \n" +
 				" left join System_users B WITH(NOLOCK)  on A.userid =B.userid \n" +
@@ -231,12 +256,12 @@ namespace ReportManagerLib
 				" left join ( \n" +
                   " select count(*) as userCount,g.departmentid,g.worktype from \n" +
 				  " (select x.userid,y.worktype,y.departmentid from Hr_salary x,system_users y \n" +
-				 " where x.userid=y.userid and x.SYear>='"+beginYear+ "' and x.SMonth>='"+beginMonth+ "' and x.SYear<='"+endYear+"' and x.SMonth<='"+endMonth+"' \n" + 
+				 " where x.userid=y.userid and x.SYear*100+x.SMonth between @beginYear*100+@beginMonth and @endYear*100+@endMonth \n" + 
 				" and y.worktype is not null \n" +
 				" group by x.userid,y.worktype,y.departmentid ) g \n" +
                  " group by g.departmentid,g.worktype \n" +
 				 " ) D on D.DepartmentId = C.departmentid and B.workType = D.workType \n" +
-				" Where A.SYear>='"+beginYear+"' and A.SMonth>='"+beginMonth+"' and A.SYear<='"+endYear+"' and A.SMonth<='"+endMonth+"' \n" +
+				" Where A.SYear*100+A.SMonth between @beginYear*100+@beginMonth and @endYear*100+@endMonth \n" +
 				" and B.worktype is not null \n";
 			if(!condition.Equals(""))
 			{
@@ -245,16 +270,13 @@ namespace ReportManagerLib
 			sql+=" group by D.userCount,C.departmentId,C.departmentName,C.OrderStr,C.layer,B.WorkType,E.ParamValueName,A.SalaryId,F.OrderId \n" +
 				" order by C.OrderStr,B.workType,F.OrderId \n";
 			DataTable dt = new DataTable();
-			DataSource.Query(sql,null,dt);
+			DataSource.Query(sql,pl,dt);
 			return dt;
 		}
 
 		public DataTable calTotal(string beginYear,string beginMonth,string endYear,string endMonth,string condition)
 		{
-			beginYear = SqlEscape(beginYear);
-			beginMonth = SqlEscape(beginMonth);
-			endYear = SqlEscape(endYear);
-			endMonth = SqlEscape(endMonth);
+			ParameterList pl = PeriodParameters(beginYear, beginMonth, endYear, endMonth);
 			string sql = " select sum(A.PersonMoney) as totalMoney,D.userCount, \n" +
 				" B.WorkType,E.ParamValueName as TypeName,A.SalaryId,F.OrderId from HR_Salary A WITH(NOLOCK)  \n" +
 				" left join System_users B WITH(NOLOCK)  on A.userid =B.userid \n" +
@@ -263,12 +285,12 @@ namespace ReportManagerLib
 				" left join ( \n" +
 				" select count(*) as userCount,g.worktype from \n" +
 				" (select x.userid,y.worktype from Hr_salary x,system_users y \n" +
-				" where x.userid=y.userid and x.SYear>='"+beginYear+ "' and x.SMonth>='"+beginMonth+ "' and x.SYear<='"+endYear+"' and x.SMonth<='"+endMonth+"' \n" + 
+				" where x.userid=y.userid and x.SYear*100+x.SMonth between @beginYear*100+@beginMonth and @endYear*100+@endMonth \n" + 
 				" and y.worktype is not null \n" +
 				" group by x.userid,y.worktype) g \n" +
 				" group by g.worktype \n" +
 				" ) D on B.workType = D.workType \n" +
-				" Where A.SYear>='"+beginYear+"' and A.SMonth>='"+beginMonth+"' and A.SYear<='"+endYear+"' and A.SMonth<='"+endMonth+"' \n" +
+				" Where A.SYear*100+A.SMonth between @beginYear*100+@beginMonth and @endYear*100+@endMonth \n" +
 				" and B.worktype is not null \n";
 			if(!condition.Equals(""))
 			{
@@ -277,16 +299,14 @@ namespace ReportManagerLib
 			sql+=" group by D.userCount,B.WorkType,E.ParamValueName,A.SalaryId,F.OrderId \n" +
 				" order by B.workType,F.OrderId \n";
 			DataTable dt = new DataTable();
-			DataSource.Query(sql,null,dt);
+			DataSource.Query(sql,pl,dt);
 			return dt;
 		}
 
 		public DataTable calTempToal(string asdf,string beginYear,string beginMonth,string endYear,string endMonth,string condition)
 		{
-			beginYear = SqlEscape(beginYear);
-			beginMonth = SqlEscape(beginMonth);
-			endYear = SqlEscape(endYear);
-			endMonth = SqlEscape(endMonth);
+			ParameterList pl = PeriodParameters(beginYear, beginMonth, endYear, endMonth);
+			string departmentIds = InList(pl, "@departmentId", asdf);
 			string sql = " select sum(A.PersonMoney) as totalMoney,D.userCount, \n" +
 				" B.WorkType,E.ParamValueName as TypeName,A.SalaryId,F.OrderId from HR_Salary A WITH(NOLOCK)  \n" +
 				" left join System_users B WITH(NOLOCK)  on A.userid =B.userid \n" +
@@ -296,14 +316,14 @@ namespace ReportManagerLib
 				" left join ( \n" +
 				" select count(*) as userCount,g.worktype from \n" +
 				" (select x.userid,y.worktype from Hr_salary x,system_users y \n" +
-				" where x.userid=y.userid and x.SYear>='"+beginYear+ "' and x.SMonth>='"+beginMonth+ "' and x.SYear<='"+endYear+"' and x.SMonth<='"+endMonth+"' \n" + 
-				" and y.departmentid in ("+asdf+") \n" +
+				" where x.userid=y.userid and x.SYear*100+x.SMonth between @beginYear*100+@beginMonth and @endYear*100+@endMonth \n" + 
+				" and y.departmentid in ("+departmentIds+") \n" +
 				" and y.worktype is not null \n" +
 				" group by x.userid,y.worktype) g \n" +
 				" group by g.worktype \n" +
 				" ) D on B.workType = D.workType \n" +
-				" Where A.SYear>='"+beginYear+"' and A.SMonth>='"+beginMonth+"' and A.SYear<='"+endYear+"' and A.SMonth<='"+endMonth+"' \n" + 
-				" and s.departmentid  in ("+asdf+") \n" +
+				" Where A.SYear*100+A.SMonth between @beginYear*100+@beginMonth and @endYear*100+@endMonth \n" + 
+				" and s.departmentid  in ("+departmentIds+") \n" +
 				" and B.worktype is not null \n";
 			if(!condition.Equals(""))
 			{
@@ -312,88 +332,80 @@ namespace ReportManagerLib
 			sql+=" group by D.userCount,B.WorkType,E.ParamValueName,A.SalaryId,F.OrderId \n" +
 				" order by B.workType,F.OrderId \n";
 			DataTable dt = new DataTable();
-			DataSource.Query(sql,null,dt);
+			DataSource.Query(sql,pl,dt);
 			return dt;
 		}
 
 		public DataTable getByPayType(string depId,string beginYear,string beginMonth,string endYear,string endMonth,string salarys)
 		{
-            beginYear = SqlEscape(beginYear);
-            beginMonth = SqlEscape(beginMonth);
-            endYear = SqlEscape(endYear);
-            endMonth = SqlEscape(endMonth);
+            ParameterList pl = PeriodParameters(beginYear, beginMonth, endYear, endMonth);
             string sql = " select sum(x.personmoney) as ToTalMoney,count(*) as userCount,x.paytype,x.salaryId,x.orderId from ( \n" +
-                    " select a.userid,d.departmentid,d.fatherdepartmentid,d.departmentName,a.personmoney,g.salaryId, case when (b.bankcode=null or b.bankcode='') then 2 else isNull(f.paytype,1) end as paytype,g.orderId \n" +
+                    " select a.userid,d.departmentid,d.fatherdepartmentid,d.departmentName,a.personmoney,g.salaryId, case when (b.bankcode is null or b.bankcode='') then 2 else isNull(f.paytype,1) end as paytype,g.orderId \n" +
                     " from HR_Salary A WITH(NOLOCK)  \n" +
 					" left join system_users b WITH(NOLOCK)  on a.userid =b.userid \n" +
                     " left join system_department d WITH(NOLOCK)  on b.departmentid = d.departmentid \n" +
 					" left join HR_SalaryPayRelation f WITH(NOLOCK)  on a.syear=f.syear and a.smonth = f.smonth and a.userid=f.userid \n" +
 					" left join hr_salaryset g WITH(NOLOCK)  on a.salaryid=g.salaryId \n" +
-					" Where b.isdifficulty in (1,2,3) and A.SYear>='"+beginYear+ "' and A.SMonth>='"+beginMonth+ "' and A.SYear<='"+endYear+"' and A.SMonth<='"+endMonth+"' \n" +
-                    " and d.departmentId = " + depId + " \n";
+					" Where b.isdifficulty in (1,2,3) and A.SYear*100+A.SMonth between @beginYear*100+@beginMonth and @endYear*100+@endMonth \n" +
+                    " and d.departmentId = @depId \n";
+            pl.addParameter("@depId", SqlDbType.BigInt, 0, depId);
 			if(!salarys.Equals(""))
 			{
-				sql += " and g.salaryid in ("+salarys+") \n";
+				sql += " and g.salaryid in ("+InList(pl, "@salaryId", salarys)+") \n";
 			}
             sql += " ) x \n" +
                    " group by x.paytype,x.salaryId,x.fatherdepartmentid,x.departmentName,x.orderId \n" +
                    " order by x.paytype,x.orderId \n";
 			DataTable dt = new DataTable();
-			DataSource.Query(sql,null,dt);
+			DataSource.Query(sql,pl,dt);
 			return dt;
 		}
 
         //一级部门的子部门
         public DataTable getByPayTypeTempToal(string asdf, string beginYear, string beginMonth, string endYear, string endMonth, string salarys)
         {
-            beginYear = SqlEscape(beginYear);
-            beginMonth = SqlEscape(beginMonth);
-            endYear = SqlEscape(endYear);
-            endMonth = SqlEscape(endMonth);
+            ParameterList pl = PeriodParameters(beginYear, beginMonth, endYear, endMonth);
             string sql = " select sum(x.personmoney) as ToTalMoney,count(*) as userCount,x.paytype,x.salaryId,x.orderId from ( \n" +
-                    " select a.userid,d.departmentid,d.fatherdepartmentid,a.personmoney,g.salaryId, case when (b.bankcode=null or b.bankcode='') then 2 else isNull(f.paytype,1) end as paytype,e.departmentName ,g.orderId \n" +
+                    " select a.userid,d.departmentid,d.fatherdepartmentid,a.personmoney,g.salaryId, case when (b.bankcode is null or b.bankcode='') then 2 else isNull(f.paytype,1) end as paytype,e.departmentName ,g.orderId \n" +
                     " from HR_Salary A WITH(NOLOCK)  \n" +
 					" left join system_users b WITH(NOLOCK)  on a.userid =b.userid \n" +
                     " left join system_department d WITH(NOLOCK)  on b.departmentid = d.departmentid \n" +
                     " left join system_department e WITH(NOLOCK)  on d.fatherdepartmentid = e.departmentid \n" +
 					" left join HR_SalaryPayRelation f WITH(NOLOCK)  on a.syear=f.syear and a.smonth = f.smonth and a.userid=f.userid \n" +
 					" left join hr_salaryset g WITH(NOLOCK)  on a.salaryid=g.salaryId \n" +
-					" Where b.isdifficulty in (1,2,3) and A.SYear>='" + beginYear + "' and A.SMonth>='" + beginMonth + "' and A.SYear<='" + endYear + "' and A.SMonth<='" + endMonth + "' \n" +
-                    " and d.departmentid in (" + asdf + ") \n";
+					" Where b.isdifficulty in (1,2,3) and A.SYear*100+A.SMonth between @beginYear*100+@beginMonth and @endYear*100+@endMonth \n" +
+                    " and d.departmentid in (" + InList(pl, "@departmentId", asdf) + ") \n";
             if (!salarys.Equals(""))
 			{
-				sql += " and g.salaryid in ("+salarys+") \n";
+				sql += " and g.salaryid in ("+InList(pl, "@salaryId", salarys)+") \n";
 			}
 			sql += " ) x \n" +
 				" group by x.paytype,x.salaryId,x.orderId \n" +
 				" order by x.paytype,x.orderId \n";
 			DataTable dt = new DataTable();
-			DataSource.Query(sql,null,dt);
+			DataSource.Query(sql,pl,dt);
 			return dt;
 
 		}
 
 		public DataTable getByPayTypeToal(string beginYear,string beginMonth,string endYear,string endMonth,string salarys)
 		{
-			beginYear = SqlEscape(beginYear);
-			beginMonth = SqlEscape(beginMonth);
-			endYear = SqlEscape(endYear);
-			endMonth = SqlEscape(endMonth);
+			ParameterList pl = PeriodParameters(beginYear, beginMonth, endYear, endMonth);
 			string sql = " select sum(personmoney) as ToTalMoney ,count(*) as userCount,paytype,salaryId,orderId  \n" +
-				" from(select a.personmoney, case when (b.bankcode=null or b.bankcode='') then 2 else isNull(f.paytype,1) end as paytype,g.salaryId,g.orderId from HR_Salary A WITH(NOLOCK)  \n" +
+				" from(select a.personmoney, case when (b.bankcode is null or b.bankcode='') then 2 else isNull(f.paytype,1) end as paytype,g.salaryId,g.orderId from HR_Salary A WITH(NOLOCK)  \n" +
 				" left join system_users b WITH(NOLOCK)  on a.userid =b.userid \n" +
 				" left join HR_SalaryPayRelation f WITH(NOLOCK)  on a.syear=f.syear and a.smonth = f.smonth and a.userid=f.userid \n" +
 				" left join hr_salaryset g WITH(NOLOCK)  on a.salaryid=g.salaryId \n" +
-				" Where b.isdifficulty in (1,2,3) and A.SYear>='"+beginYear+ "' and A.SMonth>='"+beginMonth+ "' and A.SYear<='"+endYear+"' and A.SMonth<='"+endMonth+"' \n";
+				" Where b.isdifficulty in (1,2,3) and A.SYear*100+A.SMonth between @beginYear*100+@beginMonth and @endYear*100+@endMonth \n";
 			if(!salarys.Equals(""))
 			{
-				sql += " and g.salaryid in ("+salarys+") \n";
+				sql += " and g.salaryid in ("+InList(pl, "@salaryId", salarys)+") \n";
 			}
 			sql+=") temp \n";
 			sql += " group by paytype,salaryid,orderId \n" +
 				" order by paytype,orderId \n";
 			DataTable dt = new DataTable();
-			DataSource.Query(sql,null,dt);
+			DataSource.Query(sql,pl,dt);
 			return dt;
 		}
 

@@ -13,9 +13,11 @@ namespace ReportManagerLib
         public DataTable getChild(string departmentId)
         {
             string sql = "declare @departmentid varchar(10),@layer int,@max_layer int\n";
+            ParameterList pl = new ParameterList();
             if (departmentId != null && !departmentId.Equals("0"))
             {
-                sql += " set @departmentid='" + departmentId + "'";
+                pl.addParameter("@parentId", SqlDbType.VarChar, 0, departmentId);
+                sql += " set @departmentid=@parentId";
             }
             sql += " select @layer = layer+1 from system_department where departmentid=@departmentid \n"
                 + " select @max_layer = max(layer) from system_department \n"
@@ -28,21 +30,24 @@ namespace ReportManagerLib
                 + " select * from #temp order by layer desc \n"
                 + " drop table #temp \n";
             DataTable dt = new DataTable();
-            DataSource.Query(sql, null, dt);
+            DataSource.Query(sql, pl, dt);
             return dt;
         }
 
         public string preMonthUsers(string departmentId, string year, string month)
         {
             string sql = "SELECT preMonthUsers=ISNULL(sum(fixedPers),0)  FROM System_users \n"
-                + " WHERE 1=1 and ((Isdifficulty in (1,2) and workDate<'" + year + "-" + month + "-1' ) \n"
-                + " or ( isdifficulty =3 and children>='" + year + "-" + month + "-1' and workdate<'" + year + "-" + month + "-1')) \n";
+                + " WHERE 1=1 and ((Isdifficulty in (1,2) and workDate<@firstDay ) \n"
+                + " or ( isdifficulty =3 and children>=@firstDay and workdate<@firstDay)) \n";
+            ParameterList pl = new ParameterList();
+            pl.addParameter("@firstDay", SqlDbType.VarChar, 0, year + "-" + month + "-1");
             if (departmentId != null)
             {
-                sql += "  AND departmentId = " + departmentId + "\n";
+                pl.addParameter("@departmentId", SqlDbType.BigInt, 0, departmentId);
+                sql += "  AND departmentId = @departmentId\n";
             }
             DataTable dt = new DataTable();
-            DataSource.Query(sql, null, dt);
+            DataSource.Query(sql, pl, dt);
             return dt.Rows[0]["preMonthUsers"].ToString();
         }
 
@@ -51,9 +56,9 @@ namespace ReportManagerLib
             string sql = "SELECT countInPers=ISNULL(sum(b.fixedPers),0) from hr_changedetail a \n"
                 + " left join system_users b on a.userid=b.userid \n"
                 + " where 1=1 \n"
-                + " and (a.typeid in (1,3,5) and datepart(yy,a.ForceDate)='" + year + "' and datepart(mm,a.ForceDate)='" + month + "' and a.NewDep='" + departmentId + "') \n";
+                + " and (a.typeid in (1,3,5) and datepart(yy,a.ForceDate)=@year and datepart(mm,a.ForceDate)=@month and a.NewDep=@departmentId) \n";
             DataTable dt = new DataTable();
-            DataSource.Query(sql, null, dt);
+            DataSource.Query(sql, MonthParameters(departmentId, year, month), dt);
             return dt.Rows[0]["countInPers"].ToString();
         }
 
@@ -62,11 +67,21 @@ namespace ReportManagerLib
             string sql = "SELECT countOutPers=ISNULL(sum(b.fixedPers),0) from hr_changedetail a \n"
                 + " left join system_users b on a.userid=b.userid \n"
                 + " where 1=1 \n"
-                + " and (a.typeid =4 and datepart(yy,a.ForceDate)='" + year + "' and datepart(mm,a.ForceDate)='" + month + "' and a.NowDep='" + departmentId + "') \n"
-                + " or (a.typeid=3 and datepart(yy,a.ForceDate)='" + year + "' and datepart(mm,a.ForceDate)='" + month + "' and a.NowDep='" + departmentId + "') \n";
+                + " and (a.typeid =4 and datepart(yy,a.ForceDate)=@year and datepart(mm,a.ForceDate)=@month and a.NowDep=@departmentId) \n"
+                + " or (a.typeid=3 and datepart(yy,a.ForceDate)=@year and datepart(mm,a.ForceDate)=@month and a.NowDep=@departmentId) \n";
             DataTable dt = new DataTable();
-            DataSource.Query(sql, null, dt);
+            DataSource.Query(sql, MonthParameters(departmentId, year, month), dt);
             return dt.Rows[0]["countOutPers"].ToString();
+        }
+
+        // 部门、年、月的参数
+        private static ParameterList MonthParameters(string departmentId, string year, string month)
+        {
+            ParameterList pl = new ParameterList();
+            pl.addParameter("@departmentId", SqlDbType.BigInt, 0, departmentId);
+            pl.addParameter("@year", SqlDbType.BigInt, 0, year);
+            pl.addParameter("@month", SqlDbType.BigInt, 0, month);
+            return pl;
         }
 
         public DataTable getUserInOut(string Condition, string OutContion)
@@ -135,7 +150,7 @@ namespace ReportManagerLib
                 + " left join system_paramvalue ff on a.NewBusiness = ff.paramvalue and ff.paramtypeid = '10400501' \n"
                 + " left join system_paramvalue h on b.WorkType = h.paramvalue and h.paramtypeid = '28' \n"
                 + " left join system_department e on a.newDep = e.departmentId \n"
-                + " where (a.typeid in (1,3,5) ) And ( A.NewDep='" + departmentId + "') \n";
+                + " where (a.typeid in (1,3,5) ) And ( A.NewDep=@departmentId) \n";
             if (Condition != null)
             {
                 sql += Condition;
@@ -143,7 +158,7 @@ namespace ReportManagerLib
             sql += " order by c.orderId,b.workdate \n";
 
             DataTable dtUserInOut = new DataTable();
-            DataSource.Query(sql, null, dtUserInOut);
+            DataSource.Query(sql, IdParameter("@departmentId", departmentId), dtUserInOut);
             return dtUserInOut;
         }
 
@@ -163,7 +178,7 @@ namespace ReportManagerLib
                 + " left join system_paramvalue h on b.WorkType = h.paramvalue and h.paramtypeid = '28' \n"
                 + " left join system_department e on a.nowDep = e.departmentId \n"
                 + " where 1=1 \n"
-                + "and (e.departmentId = '" + departmentId + "') \n"
+                + "and (e.departmentId = @departmentId) \n"
                 + " and ( (a.typeid =3 And A.NewDep is Not Null ) or (a.typeid =4 ) )\n";
             if (Condition != null)
             {
@@ -171,7 +186,7 @@ namespace ReportManagerLib
             }
             sql += " order by c.orderId,b.workdate \n";
             DataTable dtUserInOut = new DataTable();
-            DataSource.Query(sql, null, dtUserInOut);
+            DataSource.Query(sql, IdParameter("@departmentId", departmentId), dtUserInOut);
             return dtUserInOut;
         }
         //获取调进
@@ -183,11 +198,11 @@ namespace ReportManagerLib
                 + " left join system_paramValue c on c.paramTypeId =30 and a.newPost = c.paramValue \n";
             if (Id != null)
             {
-                sql += "  where A.Id = " + Id + "\n";
+                sql += "  where A.Id = @Id\n";
             }
             sql += " ORDER BY A.operatorDate ";
             DataTable table = new DataTable();
-            DataSource.Query(sql, null, table);
+            DataSource.Query(sql, IdParameter("@Id", Id), table);
             return table;
         }
 
@@ -201,11 +216,11 @@ namespace ReportManagerLib
                 + " where A.typeId = 4 \n";
             if (Id != null)
             {
-                sql += "  and A.Id = " + Id + "\n";
+                sql += "  and A.Id = @Id\n";
             }
             sql += " ORDER BY A.operatorDate ";
             DataTable table = new DataTable();
-            DataSource.Query(sql, null, table);
+            DataSource.Query(sql, IdParameter("@Id", Id), table);
             return table;
         }
 
@@ -221,12 +236,23 @@ namespace ReportManagerLib
                 + " where A.typeId = 3 \n";
             if (Id != null)
             {
-                sql += "  and A.Id = " + Id + "\n";
+                sql += "  and A.Id = @Id\n";
             }
             sql += " ORDER BY A.ForceDate ";
             DataTable table = new DataTable();
-            DataSource.Query(sql, null, table);
+            DataSource.Query(sql, IdParameter("@Id", Id), table);
             return table;
+        }
+
+        // 一个编号的参数 (没有编号时为空列表)
+        private static ParameterList IdParameter(string name, string id)
+        {
+            ParameterList pl = new ParameterList();
+            if (id != null)
+            {
+                pl.addParameter(name, SqlDbType.BigInt, 0, id);
+            }
+            return pl;
         }
 
         //离职人员个人过渡款查询
@@ -239,37 +265,44 @@ namespace ReportManagerLib
 + " left join system_department z on y.departmentId = z.departmentId \n"
 + " left join system_paramValue w on y.residenceType= w.paramValue and w.paramTypeId='10400504' \n"
 + " Where A.insuranceType='1' \n";
+            ParameterList pl = new ParameterList();
             if (BeginDate != null && !BeginDate.Equals(""))
             {
-                sql += " and  A.EndDate>='" + BeginDate + "' \n";
+                pl.addParameter("@BeginDate", SqlDbType.VarChar, 0, BeginDate);
+                sql += " and  A.EndDate>=@BeginDate \n";
             }
             if (EndDate != null && !EndDate.Equals(""))
             {
-                sql += " and (A.EndDate<='" + EndDate + "') \n";
+                pl.addParameter("@EndDate", SqlDbType.VarChar, 0, EndDate);
+                sql += " and (A.EndDate<=@EndDate) \n";
             }
             if (!departmentId.Equals("0"))
             {
-                sql += " and y.departmentId =" + departmentId + " \n";
+                pl.addParameter("@departmentId", SqlDbType.BigInt, 0, departmentId);
+                sql += " and y.departmentId =@departmentId \n";
             }
             if (!post.Equals("0"))
             {
-                sql += " and y.post =" + post + " \n";
+                pl.addParameter("@post", SqlDbType.BigInt, 0, post);
+                sql += " and y.post =@post \n";
             }
             if (ResidenceType != null && !ResidenceType.Equals(""))
             {
                 if (!ResidenceType.Equals("0"))
                 {
-                    sql += " and y.ResidenceType =" + ResidenceType + " \n";
+                    pl.addParameter("@ResidenceType", SqlDbType.BigInt, 0, ResidenceType);
+                    sql += " and y.ResidenceType =@ResidenceType \n";
                 }
             }
             if (UserName != null && !UserName.Equals(""))
             {
-                sql += " and y.UserName like ('%" + UserName + "%') \n";
+                pl.addParameter("@UserName", SqlDbType.NVarChar, 0, UserName);
+                sql += " and y.UserName like ('%'+@UserName+'%') \n";
             }
             sql += (HttpContext.Current.Session["ManageDepartmentsID"] != null && HttpContext.Current.Session["ManageDepartmentsID"].ToString().Trim().Length > 0) ? " And y.DepartmentID IN(" + HttpContext.Current.Session["ManageDepartmentsID"].ToString().Trim() + ") \n" : string.Empty;
             sql += "  ORDER BY z.OrderStr ,A.RegisterTime ";
             DataTable dt = new DataTable();
-            DataSource.Query(sql, null, dt);
+            DataSource.Query(sql, pl, dt);
 
             return dt;
         }
@@ -328,7 +361,7 @@ Left JOIN (
     SELECT HC.* FROM HR_ChangeDetail HC WITH(NOLOCK) 
     INNER JOIN ( 
        SELECT MAX(ID) ID FROM HR_ChangeDetail WITH(NOLOCK) 
-       WHERE ForceDate <='" + EndDate + @"' 
+       WHERE ForceDate <=@EndDate 
        GROUP BY UserId 
     )T ON HC.ID=T.ID 
     WHERE HC.TypeId <> 4 
@@ -347,7 +380,7 @@ Where 1=1  And A.InsuranceInfo=1
             sql += " ORDER BY z.OrderStr ,A.EndDate";
 
             DataTable dt2 = new DataTable();
-            DataSource.Query(sql, null, dt2);
+            DataSource.Query(sql, DateParameter(EndDate), dt2);
             return dt2;
         }
         //查询物业查询
@@ -359,43 +392,48 @@ Where 1=1  And A.InsuranceInfo=1
                 + " left join system_users y on A.userId=y.userId \n"
                 + " left join system_department z on y.departmentId = z.departmentId \n"
                 + " Where A.insuranceType='2' And A.insuranceInfo in (1) \n";
+            ParameterList pl = new ParameterList();
             if (BeginDate != null && !BeginDate.Equals(""))
             {
-                sql += " and  A.EndDate>='" + BeginDate + "' \n";
+                pl.addParameter("@BeginDate", SqlDbType.VarChar, 0, BeginDate);
+                sql += " and  A.EndDate>=@BeginDate \n";
             }
             if (EndDate != null && !EndDate.Equals(""))
             {
-                sql += " and (A.EndDate<='" + EndDate + "') \n";
+                pl.addParameter("@EndDate", SqlDbType.VarChar, 0, EndDate);
+                sql += " and (A.EndDate<=@EndDate) \n";
             }
             if (!departmentId.Equals("0") && !departmentId.Equals(""))
             {
                 if (departmentId.IndexOf(",") > 0)
                 {
-                    sql += " and z.DepartmentID IN (" + departmentId.Replace("'", "") + " )  \n";
+                    sql += " and z.DepartmentID IN (" + Salary.InList(pl, "@departmentId", departmentId.Replace("'", "")) + " )  \n";
                 }
                 else
                 {
-                    sql += " and z.AncestorID+Convert(varchar(20),z.DepartmentID)+'|' Like '%|" + departmentId.Replace("'", "") + "|%' \n";
+                    pl.addParameter("@departmentId", SqlDbType.VarChar, 0, departmentId.Replace("'", ""));
+                    sql += " and z.AncestorID+Convert(varchar(20),z.DepartmentID)+'|' Like '%|'+@departmentId+'|%' \n";
                 }
             }
             if ((!post.Equals("0") && !post.Equals("")) && post != null)
             {
-                sql += " and y.post in (" + post + " )\n";
+                sql += " and y.post in (" + Salary.InList(pl, "@post", post) + " )\n";
             }
             if (UserName != null && !UserName.Equals(""))
             {
-                sql += " and y.UserName like ('%" + UserName + "%') \n";
+                pl.addParameter("@UserName", SqlDbType.NVarChar, 0, UserName);
+                sql += " and y.UserName like ('%'+@UserName+'%') \n";
             }
             if (business != null && !business.Equals(""))
             {
                 if (!business.Equals("0"))
                 {
-                    sql += " and y.business in (" + business + " )\n";
+                    sql += " and y.business in (" + Salary.InList(pl, "@business", business) + " )\n";
                 }
             }
             if (isDifficulty != null && !isDifficulty.Equals(""))
             {
-                sql += " and y.IsDifficulty In (" + isDifficulty + ") \n";
+                sql += " and y.IsDifficulty In (" + Salary.InList(pl, "@isDifficulty", isDifficulty) + ") \n";
             }
             if (State != null)
             {
@@ -409,7 +447,7 @@ Where 1=1  And A.InsuranceInfo=1
             sql += (HttpContext.Current.Session["ManageDepartmentsID"] != null && HttpContext.Current.Session["ManageDepartmentsID"].ToString().Trim().Length > 0) ? " And y.departmentId IN(" + HttpContext.Current.Session["ManageDepartmentsID"].ToString() + ")" : string.Empty;
             sql += " ORDER BY z.OrderStr,A.RegisterTime  \n";
             DataTable dt = new DataTable();
-            DataSource.Query(sql, null, dt);
+            DataSource.Query(sql, pl, dt);
 
             return dt;
         }
@@ -435,6 +473,14 @@ Where 1=1  And A.InsuranceInfo=1
             DataSource.Query_Page(sqlTableLink, sqlTable, sqlOrder, Condition, PageSize, PageIndex, nFiledOrder, out dt2);
             return dt2;
         }
+        // 截止日期的参数
+        private static ParameterList DateParameter(string endDate)
+        {
+            ParameterList pl = new ParameterList();
+            pl.addParameter("@EndDate", SqlDbType.VarChar, 0, endDate);
+            return pl;
+        }
+
         /// <summary>
         /// 在职证书查询
         /// </summary>
@@ -454,33 +500,40 @@ Where 1=1  And A.InsuranceInfo=1
                 + " left join system_users b on a.userId=b.userId \n"
                 + " left join system_paramvalue p on a.CertificateType=p.ParamValueID And P.ParamTypeID=10405010 \n"
                 + " left join system_department c on b.departmentId=c.departmentId  where b.isDifficulty not in (3)  \n";
+            ParameterList pl = new ParameterList();
             if (!departmentId.Equals("0"))
             {
-                sql += " and b.departmentId =" + departmentId + " \n";
+                pl.addParameter("@departmentId", SqlDbType.BigInt, 0, departmentId);
+                sql += " and b.departmentId =@departmentId \n";
             }
             if (!post.Equals("0"))
             {
-                sql += " and b.post =" + post + " \n";
+                pl.addParameter("@post", SqlDbType.BigInt, 0, post);
+                sql += " and b.post =@post \n";
             }
             if (business != null && !business.Equals("0"))
 
             {
-                sql += " and b.business =" + business + " \n";
+                pl.addParameter("@business", SqlDbType.BigInt, 0, business);
+                sql += " and b.business =@business \n";
             }
             if (begindate != "")
             {
-                sql += " and DATEDIFF (Day , '" + begindate + "',a.ValidDate ) >=0 \n";
+                pl.addParameter("@begindate", SqlDbType.VarChar, 0, begindate);
+                sql += " and DATEDIFF (Day , @begindate,a.ValidDate ) >=0 \n";
             }
             if (enddate != "")
             {
-                sql += " and  DATEDIFF (Day , '" + enddate + "',a.ValidDate )<=0 \n";
+                pl.addParameter("@enddate", SqlDbType.VarChar, 0, enddate);
+                sql += " and  DATEDIFF (Day , @enddate,a.ValidDate )<=0 \n";
             }
             if (certificateName != "")
             {
-                sql += " and a.certificateName like ( '%" + certificateName + "%') \n";
+                pl.addParameter("@certificateName", SqlDbType.NVarChar, 0, certificateName);
+                sql += " and a.certificateName like ( '%'+@certificateName+'%') \n";
             }
             DataTable dt = new DataTable();
-            DataSource.Query(sql, null, dt);
+            DataSource.Query(sql, pl, dt);
 
             return dt;
         }
@@ -531,7 +584,7 @@ Where 1=1  And A.InsuranceInfo=1
 + "     SELECT HC.* FROM HR_ChangeDetail HC WITH(NOLOCK) \n"
 + "     INNER JOIN ( \n"
 + "        SELECT MAX(ID) ID FROM HR_ChangeDetail WITH(NOLOCK) \n"
-+ "        WHERE ForceDate <='" + EndDate + @"' 
++ "        WHERE ForceDate <=@EndDate " + @"
        GROUP BY UserId 
     )T ON HC.ID=T.ID 
     WHERE HC.TypeId <> 4 
@@ -544,7 +597,7 @@ where 1=1
            }
            sql += " Order By C.OrderStr,A.UserID,A.CertificateType,A.TransferDate ";
            DataTable dt = new DataTable();
-           DataSource.Query(sql, null, dt);
+           DataSource.Query(sql, DateParameter(EndDate), dt);
 
            return dt;
         }

@@ -1,5 +1,6 @@
 // COSystemLib 的替代品 (stand-in for the maker's library, which is not available here).
 // 命令交给 SQL Server 的替身 (stubs/SqlServer) 执行。
+using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Data.SqlClient;
@@ -54,7 +55,8 @@ namespace COSystemLib.Ado
             {
                 foreach (SqlParameter p in pl)
                 {
-                    values[p.ParameterName] = p.Value;
+                    // 与 SqlClient 一样，整数类型的参数把字符串值转成整数
+                    values[p.ParameterName] = p.SqlDbType == SqlDbType.BigInt && p.Value is string ? Convert.ToInt64(p.Value) : p.Value;
                 }
             }
             return values;
