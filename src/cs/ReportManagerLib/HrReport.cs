@@ -158,7 +158,7 @@ namespace ReportManagerLib
             sql += " order by c.orderId,b.workdate \n";
 
             DataTable dtUserInOut = new DataTable();
-            DataSource.Query(sql, IdParameter("@departmentId", departmentId), dtUserInOut);
+            DataSource.Query(sql, OneParameter("@departmentId", SqlDbType.BigInt, departmentId), dtUserInOut);
             return dtUserInOut;
         }
 
@@ -186,7 +186,7 @@ namespace ReportManagerLib
             }
             sql += " order by c.orderId,b.workdate \n";
             DataTable dtUserInOut = new DataTable();
-            DataSource.Query(sql, IdParameter("@departmentId", departmentId), dtUserInOut);
+            DataSource.Query(sql, OneParameter("@departmentId", SqlDbType.BigInt, departmentId), dtUserInOut);
             return dtUserInOut;
         }
         //获取调进
@@ -202,7 +202,7 @@ namespace ReportManagerLib
             }
             sql += " ORDER BY A.operatorDate ";
             DataTable table = new DataTable();
-            DataSource.Query(sql, IdParameter("@Id", Id), table);
+            DataSource.Query(sql, OneParameter("@Id", SqlDbType.BigInt, Id), table);
             return table;
         }
 
@@ -220,7 +220,7 @@ namespace ReportManagerLib
             }
             sql += " ORDER BY A.operatorDate ";
             DataTable table = new DataTable();
-            DataSource.Query(sql, IdParameter("@Id", Id), table);
+            DataSource.Query(sql, OneParameter("@Id", SqlDbType.BigInt, Id), table);
             return table;
         }
 
@@ -240,17 +240,17 @@ namespace ReportManagerLib
             }
             sql += " ORDER BY A.ForceDate ";
             DataTable table = new DataTable();
-            DataSource.Query(sql, IdParameter("@Id", Id), table);
+            DataSource.Query(sql, OneParameter("@Id", SqlDbType.BigInt, Id), table);
             return table;
         }
 
-        // 一个编号的参数 (没有编号时为空列表)
-        private static ParameterList IdParameter(string name, string id)
+        // 只有一个参数的列表 (值为 null 时为空列表)
+        private static ParameterList OneParameter(string name, SqlDbType type, string value)
         {
             ParameterList pl = new ParameterList();
-            if (id != null)
+            if (value != null)
             {
-                pl.addParameter(name, SqlDbType.BigInt, 0, id);
+                pl.addParameter(name, type, 0, value);
             }
             return pl;
         }
@@ -380,7 +380,7 @@ Where 1=1  And A.InsuranceInfo=1
             sql += " ORDER BY z.OrderStr ,A.EndDate";
 
             DataTable dt2 = new DataTable();
-            DataSource.Query(sql, DateParameter(EndDate), dt2);
+            DataSource.Query(sql, OneParameter("@EndDate", SqlDbType.VarChar, EndDate), dt2);
             return dt2;
         }
         //查询物业查询
@@ -473,14 +473,6 @@ Where 1=1  And A.InsuranceInfo=1
             DataSource.Query_Page(sqlTableLink, sqlTable, sqlOrder, Condition, PageSize, PageIndex, nFiledOrder, out dt2);
             return dt2;
         }
-        // 截止日期的参数
-        private static ParameterList DateParameter(string endDate)
-        {
-            ParameterList pl = new ParameterList();
-            pl.addParameter("@EndDate", SqlDbType.VarChar, 0, endDate);
-            return pl;
-        }
-
         /// <summary>
         /// 在职证书查询
         /// </summary>
@@ -597,7 +589,7 @@ where 1=1
            }
            sql += " Order By C.OrderStr,A.UserID,A.CertificateType,A.TransferDate ";
            DataTable dt = new DataTable();
-           DataSource.Query(sql, DateParameter(EndDate), dt);
+           DataSource.Query(sql, OneParameter("@EndDate", SqlDbType.VarChar, EndDate), dt);
 
            return dt;
         }
