@@ -303,10 +303,10 @@ namespace ReportManagerLib
 			return dt;
 		}
 
-		public DataTable calTempToal(string asdf,string beginYear,string beginMonth,string endYear,string endMonth,string condition)
+		public DataTable calTempToal(string departmentId,string beginYear,string beginMonth,string endYear,string endMonth,string condition)
 		{
 			ParameterList pl = PeriodParameters(beginYear, beginMonth, endYear, endMonth);
-			string departmentIds = InList(pl, "@departmentId", asdf);
+			string departmentIds = InList(pl, "@departmentId", departmentId);
 			string sql = " select sum(A.PersonMoney) as totalMoney,D.userCount, \n" +
 				" B.WorkType,E.ParamValueName as TypeName,A.SalaryId,F.OrderId from HR_Salary A WITH(NOLOCK)  \n" +
 				" left join System_users B WITH(NOLOCK)  on A.userid =B.userid \n" +
@@ -362,7 +362,7 @@ namespace ReportManagerLib
 		}
 
         //一级部门的子部门
-        public DataTable getByPayTypeTempToal(string asdf, string beginYear, string beginMonth, string endYear, string endMonth, string salarys)
+        public DataTable getByPayTypeTempToal(string departmentId, string beginYear, string beginMonth, string endYear, string endMonth, string salarys)
         {
             ParameterList pl = PeriodParameters(beginYear, beginMonth, endYear, endMonth);
             string sql = " select sum(x.personmoney) as ToTalMoney,count(*) as userCount,x.paytype,x.salaryId,x.orderId from ( \n" +
@@ -374,7 +374,7 @@ namespace ReportManagerLib
 					" left join HR_SalaryPayRelation f WITH(NOLOCK)  on a.syear=f.syear and a.smonth = f.smonth and a.userid=f.userid \n" +
 					" left join hr_salaryset g WITH(NOLOCK)  on a.salaryid=g.salaryId \n" +
 					" Where b.isdifficulty in (1,2,3) and A.SYear*100+A.SMonth between @beginYear*100+@beginMonth and @endYear*100+@endMonth \n" +
-                    " and d.departmentid in (" + InList(pl, "@departmentId", asdf) + ") \n";
+                    " and d.departmentid in (" + InList(pl, "@departmentId", departmentId) + ") \n";
             if (!salarys.Equals(""))
 			{
 				sql += " and g.salaryid in ("+InList(pl, "@salaryId", salarys)+") \n";
